@@ -1,0 +1,78 @@
+using System;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+
+namespace AllGames_Together.Services
+{
+    public static class SerializeService
+    {
+        public static T Deserialize<T>(string serialized, T defaultValue = default(T))
+        {
+            return string.IsNullOrEmpty(serialized) ? defaultValue : JsonConvert.DeserializeObject<T>(serialized, JsonSerializerSettings);
+        }
+
+        public static async Task<T> DeserializeAsync<T>(string serialized, T defaultValue = default(T))
+        {
+            return await Task.Run(() => string.IsNullOrEmpty(serialized) ? defaultValue : JsonConvert.DeserializeObject<T>(serialized, JsonSerializerSettings));
+        }
+
+        private static readonly JsonSerializerSettings JsonSerializerSettings = new JsonSerializerSettings {TypeNameHandling = TypeNameHandling.Auto};
+
+        public static string Serialize<T>(T item)
+        {
+            string result = null;
+            int count = 0;
+            Exception exception = null;
+            bool success = false;
+            while (!success && count < 3)
+                try
+                {
+                    count++;
+                    result = JsonConvert.SerializeObject(item, JsonSerializerSettings);
+                    success = true;
+                }
+                catch (InvalidOperationException e)
+                {
+                    exception = e;
+                    result = null;
+                    success = false;
+                }
+            if (success)
+                return result;
+            if (exception != null)
+                throw exception;
+            throw new Exception("Serialize failed");
+        }
+
+        public static async Task<string> SerializeAsync<T>(T item)
+        {
+            return await Task.Run(async () =>
+            {
+                string result = null;
+                int count = 0;
+                Exception exception = null;
+                bool success = false;
+                var random = new Random();
+                while (!success && count < 6)
+                    try
+                    {
+                        count++;
+                        result = JsonConvert.SerializeObject(item, JsonSerializerSettings);
+                        success = true;
+                    }
+                    catch (InvalidOperationException e)
+                    {
+                        exception = e;
+                        result = null;
+                        success = false;
+                        await Task.Delay(random.Next(250, 1500));
+                    }
+                if (success)
+                    return result;
+                if (exception != null)
+                    throw exception;
+                throw new Exception("SerializeAsync failed");
+            });
+        }
+    }
+}
