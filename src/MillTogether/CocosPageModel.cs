@@ -14,7 +14,6 @@ using AllGamesLib.Enums;
 using AllGamesLib.Interfaces;
 using CocosSharp;
 using Plugin.Vibrate;
-using Point = Microsoft.Xna.Framework.Point;
 
 namespace MillTogether
 {
@@ -386,9 +385,9 @@ namespace MillTogether
         private async void GiveUp()
         {
             Turn lastTurn = CurrentGame.LastTurn;
-            if (CurrentGame.MultiplayerVariant == MultiplayerVariant.SimultaneousPlay || lastTurn.IsUser)
+            if (CurrentGame.MultiplayerVariant == MultiplayerVariant.MultiLocal || lastTurn.IsUser)
             {
-                if (lastTurn.Status != TurnStatus.Finished && CurrentGame.Status == GameStatus.OnGoing)
+                if (lastTurn.Status != TurnStatus.Finished && CurrentGame.Status == GameStatus.MyTurn)
                 {
                     if (await Acr.UserDialogs.UserDialogs.Instance.ConfirmAsync(AppResources.Do_you_want_to_give_up_))
                     {
@@ -412,7 +411,7 @@ namespace MillTogether
         private async void EvenClicked()
         {
             Turn lastTurn = CurrentGame.LastTurn;
-            if (CurrentGame.MultiplayerVariant == MultiplayerVariant.SimultaneousPlay || lastTurn.IsUser)
+            if (CurrentGame.MultiplayerVariant == MultiplayerVariant.MultiLocal || lastTurn.IsUser)
             {
                 if (lastTurn.Status != TurnStatus.Finished)
                 {
@@ -496,7 +495,7 @@ namespace MillTogether
         /// </summary>
         protected void SetBar()
         {
-            if (CurrentGame.Turns.Count >= CurrentGame.MinimumRoundsForEven && CurrentGame.Status == GameStatus.OnGoing)
+            if (CurrentGame.Turns.Count >= CurrentGame.MinimumRoundsForEven && CurrentGame.Status == GameStatus.MyTurn)
             {
                 // The alternate handshake icon shows that an offer or acceptance already exists
                 // somewhere in the turn list.
@@ -513,7 +512,7 @@ namespace MillTogether
             }
             BackVisible = IsUndoVisible || IsUndoFullVisible;
             // Redo needs more than one turn, so a game with only its opening turn never shows it.
-            RedoVisible = CurrentGame.SupportsRedo && CurrentGame.Turns.Count > 1 && CurrentGame.Status == GameStatus.OnGoing;
+            RedoVisible = CurrentGame.SupportsRedo && CurrentGame.Turns.Count > 1 && CurrentGame.Status == GameStatus.MyTurn;
             ConfirmVisible = IsConfirmVisible;
             HistoryVisible = IsHistoryVisible;
         }
@@ -528,8 +527,8 @@ namespace MillTogether
         {
             get
             {
-                if (CurrentGame != null && CurrentGame.Status != GameStatus.Finished &&
-                CurrentGame.MultiplayerVariant == MultiplayerVariant.SimultaneousPlay)
+                if (CurrentGame != null && CurrentGame.Status != GameStatus.Ended &&
+                CurrentGame.MultiplayerVariant == MultiplayerVariant.MultiLocal)
                 {
                     return CurrentGame.Turns.Any(t => t.Status == TurnStatus.Finished);
                 }
@@ -591,7 +590,7 @@ namespace MillTogether
                 CurrentGame.OnPropertyChanged("BoardColor");
             });
             
-            if (CurrentGame.MultiplayerVariant == MultiplayerVariant.SimultaneousPlay)
+            if (CurrentGame.MultiplayerVariant == MultiplayerVariant.MultiLocal)
             {
                 RefreshGame(CurrentGame, false);
             }

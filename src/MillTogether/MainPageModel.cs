@@ -63,7 +63,7 @@ namespace MillTogether
                 // Matched by literal string alongside the WinPhone constant; any platform not
                 // listed opens nothing.
                 case "Windows":
-                case Device.WinPhone:
+                case "WinPhone":
                     Device.OpenUri(new Uri("https://www.microsoft.com/store/apps/YOUR_STORE_APP_ID"));
                     break;
                 case Device.Android:
@@ -95,7 +95,7 @@ namespace MillTogether
             {
                 // The last unfinished game in list order is resumed; if every game is Over,
                 // nothing happens.
-                var lastGame = User.LocalGames.LastOrDefault(g => g.Status != GameStatus.Over);
+                var lastGame = User.LocalGames.LastOrDefault(g => g.Status != GameStatus.Ended);
                 if (lastGame != null)
                 {
                     var model = new CocosPageModel();
@@ -117,7 +117,7 @@ namespace MillTogether
                 User.LocalGames.Clear();
                 User.AllGames.Clear();
                 var game = Game.NewGameFromType(GameType.Mill);
-                game.MultiplayerVariant = MultiplayerVariant.LocalPvP;
+                game.MultiplayerVariant = MultiplayerVariant.MultiLocal;
                 game.Players.Add(Player.FromUser());
                 game.Players.Add(Player.GetPlayer2());
                 // Set explicitly to match the two players added above.
@@ -167,7 +167,7 @@ namespace MillTogether
         /// <summary>
         /// True when at least one local game is not Over; false for an empty list.
         /// </summary>
-        public bool CanContinueGame => User.LocalGames.Any(g => g.Status != GameStatus.Over);
+        public bool CanContinueGame => User.LocalGames.Any(g => g.Status != GameStatus.Ended);
         
 
         public ICommand ContinueGame

@@ -255,7 +255,7 @@ namespace AllGames_Together.Cocos
                 }
             }
 
-            if (Game.Status == GameStatus.Started)
+            if (Game.Status == GameStatus.MyTurn)
             {
                 switch (Turn)
                 {
@@ -348,7 +348,7 @@ namespace AllGames_Together.Cocos
 
         private async Task OnTouchesEndedTask(List<CCTouch> ccTouches, CCEvent ccEvent)
         {
-            if (Game.Status == GameStatus.Started)
+            if (Game.Status == GameStatus.MyTurn)
             {
                 // Once a spot has been set, further touches are ignored until confirmation or
                 // revert. The exception is a pending take after forming a mill.
@@ -442,7 +442,7 @@ namespace AllGames_Together.Cocos
                                             }
                                         }
 
-                                        if (millSpot.Status == MillSpotStatus.Player2 && !Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.OnlineMultiplayer)
+                                        if (millSpot.Status == MillSpotStatus.Player2 && !Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.MultiLocal)
                                         {
                                             var rect = CenteredRectangle(millSpot);
 
@@ -521,7 +521,7 @@ namespace AllGames_Together.Cocos
                                                 return;
                                             }
                                         }
-                                        else if (millSpot.Status == MillSpotStatus.ActivatedPlayer2 && !Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.OnlineMultiplayer)
+                                        else if (millSpot.Status == MillSpotStatus.ActivatedPlayer2 && !Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.MultiLocal)
                                         {
                                             var rect = CenteredRectangle(millSpot);
 
@@ -553,7 +553,7 @@ namespace AllGames_Together.Cocos
                                                 return;
                                             }
                                         }
-                                        else if (millSpot.Status == MillSpotStatus.Player2 && !Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.OnlineMultiplayer)
+                                        else if (millSpot.Status == MillSpotStatus.Player2 && !Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.MultiLocal)
                                         {
                                             var rect = CenteredRectangle(millSpot);
 
@@ -607,7 +607,7 @@ namespace AllGames_Together.Cocos
 
                                         if (millSpot.Status == MillSpotStatus.Player1 || millSpot.Status == MillSpotStatus.ActivatedPlayer1)
                                         {
-                                            if (!Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.OnlineMultiplayer)
+                                            if (!Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.MultiLocal)
                                             {
                                                 var rect = CenteredRectangle(millSpot);
                                                 if (rect.ContainsPoint(touchPosition))
@@ -669,7 +669,7 @@ namespace AllGames_Together.Cocos
                             // only in online multiplayer, because otherwise this layer acts only
                             // for Player 1.
                             if (((millSpot.Status == MillSpotStatus.Player2 || millSpot.Status == MillSpotStatus.ActivatedPlayer2) && Game.LastTurn.IsUser) ||
-                               ((millSpot.Status == MillSpotStatus.Player1 || millSpot.Status == MillSpotStatus.ActivatedPlayer1) && (!Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.OnlineMultiplayer)))
+                               ((millSpot.Status == MillSpotStatus.Player1 || millSpot.Status == MillSpotStatus.ActivatedPlayer1) && (!Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.MultiLocal)))
                             {
                                 if (millSpot.LeftPosition != null)
                                 {
@@ -755,7 +755,7 @@ namespace AllGames_Together.Cocos
                         }
                         else
                         {
-                            if (Game.MultiplayerVariant == MultiplayerVariant.OnlineMultiplayer)
+                            if (Game.MultiplayerVariant == MultiplayerVariant.MultiLocal)
                             {
                                 if (millSpot.Status == MillSpotStatus.Player1 || millSpot.Status == MillSpotStatus.ActivatedPlayer1)
                                 {
@@ -812,7 +812,7 @@ namespace AllGames_Together.Cocos
                                 if (millSpot != null)
                                 {
                                     if (((millSpot.Status == MillSpotStatus.Player1 || millSpot.Status == MillSpotStatus.ActivatedPlayer1) && Game.LastTurn.IsUser) ||
-                                        ((millSpot.Status == MillSpotStatus.Player2 || millSpot.Status == MillSpotStatus.ActivatedPlayer2) && (!Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.OnlineMultiplayer)))
+                                        ((millSpot.Status == MillSpotStatus.Player2 || millSpot.Status == MillSpotStatus.ActivatedPlayer2) && (!Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.MultiLocal)))
                                     {
                                         // The swipe must start on one of the current player's own
                                         // men. Its direction then picks the neighbour to move to.

@@ -149,7 +149,7 @@ namespace AllGames_Together.Cocos
             if (!_lockRedo)
             {
                 _lockRedo = true;
-                if (Game.Turns.Count > 0 && Game.Status == GameStatus.Active)
+                if (Game.Turns.Count > 0 && Game.Status == GameStatus.MyTurn)
                 {
                     await MainLayer.Redo();
                 }

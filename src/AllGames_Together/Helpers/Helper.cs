@@ -10,11 +10,8 @@ using Acr.UserDialogs;
 using System.Threading;
 using AllGames_Together.Models;
 using Android.App;
-using Android.Content;
 using Xamarin.Forms;
-using Java.Net;
 using Newtonsoft.Json.Linq;
-using DroidNetwork = Android.Net.Wifi.WifiManager;
 using Plugin.CurrentActivity;
 using System.Reflection;
 

@@ -140,7 +140,7 @@ namespace AllGames_Together.Models
                     _localGames = SerializeService.Deserialize(json, new ObservableCollection<Game>());
                     foreach (var game in _localGames)
                     {
-                        game.MultiplayerVariant = MultiplayerVariant.LocalVsLocal;
+                        game.MultiplayerVariant = MultiplayerVariant.MultiLocal;
                         game.PropertyChanged += LocalGameChanged;
                     }
                     _localGames.CollectionChanged += LocalGamesCollectionChanged;
@@ -203,7 +203,7 @@ namespace AllGames_Together.Models
                     _onlineGames = SerializeService.Deserialize(json, new ObservableCollection<Game>());
                     foreach (var game in _onlineGames)
                     {
-                        game.MultiplayerVariant = MultiplayerVariant.OnlineMultiplayer;
+                        game.MultiplayerVariant = MultiplayerVariant.MultiOnline;
                         game.PropertyChanged += OnlineGameChanged;
                     }
                     _onlineGames.CollectionChanged += OnlineGamesCollectionChanged;

@@ -1,0 +1,7 @@
+namespace AllGamesLib.Interfaces
+{
+    public interface ISelectable
+    {
+        bool IsSelected { get; set; }
+    }
+}

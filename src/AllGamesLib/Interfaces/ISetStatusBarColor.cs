@@ -1,0 +1,7 @@
+namespace AllGamesLib.Interfaces
+{
+    public interface ISetStatusBarColor
+    {
+        void SetColor(string hex);
+    }
+}

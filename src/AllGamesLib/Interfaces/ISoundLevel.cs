@@ -1,0 +1,9 @@
+namespace AllGamesLib.Interfaces
+{
+    public interface ISoundLevel
+    {
+        void Start();
+        double GetLevel();
+        void Stop();
+    }
+}

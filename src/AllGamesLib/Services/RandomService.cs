@@ -1,0 +1,6 @@
+namespace AllGamesLib.Services
+{
+    public class RandomService
+    {
+    }
+}
