@@ -379,7 +379,7 @@ namespace MillTogether
         }
 
         /// <summary>
-        /// Only the player owning the last turn may give up, except in simultaneous play. Nothing
+        /// Only the player owning the last turn may give up, except in the local game. Nothing
         /// is asked once the turn is finished or the game is no longer ongoing.
         /// </summary>
         private async void GiveUp()
@@ -520,7 +520,7 @@ namespace MillTogether
         protected virtual bool IsHistoryVisible => false;
 
         /// <summary>
-        /// In simultaneous play, a whole round can be undone as long as any turn is finished and
+        /// In the local game, a whole round can be undone as long as any turn is finished and
         /// the game is not over.
         /// </summary>
         protected virtual bool IsUndoFullVisible 
@@ -578,7 +578,7 @@ namespace MillTogether
 
         /// <summary>
         /// The status bar colour and colour notifications are posted to the main thread without
-        /// waiting for them. Only simultaneous play redraws the board here, without animation.
+        /// waiting for them. Only the local game redraws the board here, without animation.
         /// </summary>
         public async Task TrySafeGame()
         {

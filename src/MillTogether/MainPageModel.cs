@@ -93,7 +93,7 @@ namespace MillTogether
 
             if (CheckIfReadyToPlay())
             {
-                // The last unfinished game in list order is resumed; if every game is Over,
+                // The last unfinished game in list order is resumed; if every game has Ended,
                 // nothing happens.
                 var lastGame = User.LocalGames.LastOrDefault(g => g.Status != GameStatus.Ended);
                 if (lastGame != null)
@@ -165,7 +165,7 @@ namespace MillTogether
 
 
         /// <summary>
-        /// True when at least one local game is not Over; false for an empty list.
+        /// True when at least one local game has not Ended; false for an empty list.
         /// </summary>
         public bool CanContinueGame => User.LocalGames.Any(g => g.Status != GameStatus.Ended);
         

@@ -154,7 +154,7 @@ namespace StandIn
             {
                 element.IsPlatformEnabled = true;
                 if (element is ScrollView scrollView)
-                    scrollView.ScrollToRequested += (sender, e) => _loop.Post(_ => AnswerScroll(scrollView, e), null);
+                    scrollView.ScrollToRequested += (sender, e) => SynchronizationContext.Current.Post(_ => AnswerScroll(scrollView, e), null);
             }
             page.Layout(new Rectangle(0, 0, _width, _height));
         }

@@ -170,8 +170,14 @@ namespace AllGames_Together.Cocos
         private async Task MakeBoard(bool animate)
         {
             var counter = 0;
-            // The board is rebuilt by replaying every turn in order. A later turn's SetMan,
-            // MovedMan or RemovedMan overwrites earlier states of the same spot.
+            // The board is rebuilt from the turns alone: every spot starts empty, then every turn
+            // is replayed in order. A later turn's SetMan, MovedMan or RemovedMan overwrites
+            // earlier states of the same spot.
+            foreach (var millSpot in _millSpots)
+            {
+                if (millSpot != null)
+                    millSpot.Status = MillSpotStatus.None;
+            }
             foreach (var turn in Game.Turns.Cast<MillTurn>())
             {
                 counter++;
@@ -425,8 +431,8 @@ namespace AllGames_Together.Cocos
                                         break;
                                     case OneMillTurn.Select:
                                         // Player 1 men belong to the local user. Player 2 men may
-                                        // only be touched in online multiplayer, when the
-                                        // opponent's turn is played on this device.
+                                        // only be touched in the local game, when the second
+                                        // player's turn is played on this device.
                                         if (millSpot.Status == MillSpotStatus.Player1 && Game.LastTurn.IsUser)
                                         {
                                             var rect = CenteredRectangle(millSpot);
@@ -666,8 +672,8 @@ namespace AllGames_Together.Cocos
                         if (millSpot != null)
                         {
                             // These are the opponent's men. Player 1 men count as the opponent
-                            // only in online multiplayer, because otherwise this layer acts only
-                            // for Player 1.
+                            // only in the local game, because only there this layer acts for
+                            // Player 2 too.
                             if (((millSpot.Status == MillSpotStatus.Player2 || millSpot.Status == MillSpotStatus.ActivatedPlayer2) && Game.LastTurn.IsUser) ||
                                ((millSpot.Status == MillSpotStatus.Player1 || millSpot.Status == MillSpotStatus.ActivatedPlayer1) && (!Game.LastTurn.IsUser && Game.MultiplayerVariant == MultiplayerVariant.MultiLocal)))
                             {
