@@ -67,10 +67,7 @@ namespace CocosSharp
     {
         public CCLayerColor(CCColor4B? color = null)
         {
-            Color = color ?? new CCColor4B(0, 0, 0, 0);
         }
-
-        public CCColor4B Color { get; }
     }
 
     public class CCSpriteFrame

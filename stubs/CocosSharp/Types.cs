@@ -69,8 +69,6 @@ namespace CocosSharp
 
     public enum CCViewResolutionPolicy
     {
-        ExactFit,
-        NoBorder,
         ShowAll
     }
 }

@@ -56,7 +56,6 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        Lollipop = 21,
         P = 28
     }
 

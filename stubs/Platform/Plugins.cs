@@ -26,7 +26,7 @@ namespace Plugin.Settings
         /// <summary>
         /// MILL_SETTINGS names the file; without it the settings live in the user's data folder.
         /// </summary>
-        public static string FilePath => Environment.GetEnvironmentVariable("MILL_SETTINGS") ??
+        private static string FilePath => Environment.GetEnvironmentVariable("MILL_SETTINGS") ??
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MillTogether", "settings.json");
 
         private static FileSettings _current;
