@@ -133,7 +133,6 @@ namespace StandIn
             {
                 _shownPage?.SendDisappearing();
                 _shownPage = top;
-                Layout(top);
                 top.SendAppearing();
                 changed = true;
             }

@@ -283,7 +283,7 @@ namespace MillTogether.Tests
         public void HomeShowsTheMenuWithContinue()
         {
             using var phone = NewGame();
-            var home = phone.Do("tap home.png");
+            phone.Do("tap home.png");
             Assert.Contains("==== MainPage", phone.Screen);
             Assert.Contains("screen may turn off", phone.Screen);
             Assert.Contains("Continue game", phone.Screen);
