@@ -35,27 +35,15 @@ namespace StandIn
             while (true)
             {
                 var busy = Volatile.Read(ref _operations) > 0;
-                if (_queue.TryTake(out var action, busy ? 1000 : 30))
+                if (_queue.TryTake(out var action, busy ? (toldWaiting ? 60000 : 1000) : 30))
                 {
                     action();
+                    continue;
                 }
-                else if (!busy)
-                {
+                if (!busy || toldWaiting)
                     return;
-                }
-                else if (!toldWaiting)
-                {
-                    toldWaiting = true;
-                    stillWaiting();
-                }
-                else if (!_queue.TryTake(out action, 60000))
-                {
-                    return;
-                }
-                else
-                {
-                    action();
-                }
+                toldWaiting = true;
+                stillWaiting();
             }
         }
     }
