@@ -179,6 +179,11 @@ namespace MillTogether.Tests
             phone.Play("g7");
             Assert.Contains("onemillbrownchip_activated (900, 900)", phone.Screen);
             Assert.Contains("Select your man, Player 2.", phone.Screen);
+
+            // Player 1's three men end up with no empty neighbour, and may still fly.
+            phone.Play("c3-c4 e5-c3 e3-e4 g7-e3 b2-b4 a4-b2 g1-g4");
+            Assert.DoesNotContain("has won", phone.Screen);
+            Assert.Contains("Select your man, Player 1.", phone.Screen);
         }
 
         [Fact]

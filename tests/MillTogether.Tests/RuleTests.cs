@@ -93,6 +93,22 @@ namespace MillTogether.Tests
             Assert.Equal("me", storedTurn.UserId);
         }
 
+        [Fact]
+        public void ConnectedPlayersHandedInAreStoredOnTheirChanges()
+        {
+            using var phone = new Phone();
+            User.Current.ConnectedPlayers = new ObservableCollection<Player>();
+            User.Current.ConnectedPlayers.Add(new Player("Player 2", "player2", 1));
+            Assert.Equal("Player 2", new User().ConnectedPlayers.Single().Username);
+        }
+
+        [Fact]
+        public void TheDistanceOfAPlaceToItselfIsZero()
+        {
+            var place = new LocatePosition(2.5, 8);
+            Assert.Equal(0, place.DistanceTo(new LocatePosition(2.5, 8)));
+        }
+
         [Theory]
         [InlineData(30, "Couple of seconds ago")]
         [InlineData(60, "A minute ago")]

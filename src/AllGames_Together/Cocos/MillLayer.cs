@@ -664,6 +664,12 @@ namespace AllGames_Together.Cocos
                     return true;
                 }
 
+                // With three men left the opponent flies, and flying needs no empty neighbour.
+                if (9 - GetAmountOfStolenChipsFrom(opponentId) <= 3)
+                {
+                    return true;
+                }
+
                 for (int row = 0; row < Columns; row++)
                 {
                     for (int collumn = 0; collumn < Rows; collumn++)
@@ -780,9 +786,9 @@ namespace AllGames_Together.Cocos
 
         private CCRect CenteredRectangle(MillSpot millSpot)
         {
-            // The box runs 50 left and below the spot and 100 right and above it. For the spot at
-            // (500, 500), that covers 450..600 on both axes.
-            return new CCRect(millSpot.Location.X - 50, millSpot.Location.Y - 50, 150, 150);
+            // The box runs 75 to each side of the spot. For the spot at (500, 500), that covers
+            // 425..575 on both axes.
+            return new CCRect(millSpot.Location.X - 75, millSpot.Location.Y - 75, 150, 150);
         }
 
         /// <summary>
@@ -798,7 +804,8 @@ namespace AllGames_Together.Cocos
 
         private async Task<CCPoint?> GetSwipedMillSpotLocation(CCPoint startPoint, CCPoint endPoint)
         {
-            return await Task.Run(() =>
+            // This selects the man and changes spots and sprites, so it runs on the main thread.
+            return await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
             { 
                 var xDifference = (int)Math.Abs(startPoint.X - endPoint.X);
                 var yDifference = (int)Math.Abs(startPoint.Y - endPoint.Y);

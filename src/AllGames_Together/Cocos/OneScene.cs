@@ -17,6 +17,7 @@ namespace AllGames_Together.Cocos
         private ISoundLevel _soundLevel;
         private GameStatus? _lastGameStatus;
         private int _lastTurnCount;
+        private int _audioSensorStarts;
 
         internal CocosGame Game { get; set; }
 
@@ -59,7 +60,9 @@ namespace AllGames_Together.Cocos
             _isMeasuringVolume = true;
             _soundLevel = DependencyService.Get<ISoundLevel>();
             _soundLevel.Start();
-            Device.StartTimer(TimeSpan.FromMilliseconds(intervall), AudioTicked);
+            // A timer of an earlier start ends at its next tick, so only the newest one measures.
+            var start = ++_audioSensorStarts;
+            Device.StartTimer(TimeSpan.FromMilliseconds(intervall), () => start == _audioSensorStarts && AudioTicked());
         }
 
         bool AudioTicked()

@@ -82,8 +82,8 @@ namespace AllGames_Together.Models
             }
 
             // A handler that stays queued after cancellation is discarded later by Set's liveness
-            // check.
-            cancellationToken.Register(() =>
+            // check. The registration is released once the handler completes either way.
+            var registration = cancellationToken.Register(() =>
             {
                 // We're using cancellation, meaning we can't use only TryReset to know if we can transition the handler to canceled, because someone might have called Set.
                 if (CheckIfAlive(handler))
@@ -97,6 +97,7 @@ namespace AllGames_Together.Models
                     }
                 }
             });
+            handler.Task.ContinueWith(_ => registration.Dispose(), TaskScheduler.Default);
             return handler.Task;
         }
 

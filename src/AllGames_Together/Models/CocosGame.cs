@@ -28,11 +28,11 @@ namespace AllGames_Together.Models
 
                     hex = hex.Replace("#", string.Empty);
 
-                    Convert.ToUInt32(hex.Substring(0, 2), 16);
+                    var a = (byte)Convert.ToUInt32(hex.Substring(0, 2), 16);
                     var r = (byte)Convert.ToUInt32(hex.Substring(2, 2), 16);
                     var g = (byte)Convert.ToUInt32(hex.Substring(4, 2), 16);
                     var b = (byte)Convert.ToUInt32(hex.Substring(6, 2), 16);
-                    return new CCColor4B(r, g, b);
+                    return new CCColor4B(r, g, b, a);
                 }
                 return CCColor4B.Black;
             }

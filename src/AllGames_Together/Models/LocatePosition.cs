@@ -35,9 +35,9 @@ namespace AllGames_Together.Models
             radLat2 = Math.PI * other.Latitude / 180;
             theta = Longtitude - other.Longtitude;
             radTheta = Math.PI * theta / 180;
-            // For identical points, rounding can push the argument just above 1, and Acos then
-            // returns NaN.
-            dist = Math.Acos(Math.Sin(radLat1) * Math.Sin(radLat2) + Math.Cos(radLat1) * Math.Cos(radLat2) * Math.Cos(radTheta));
+            // For identical points, rounding can push the argument just above 1, where Acos
+            // returns NaN, so it is kept within -1..1.
+            dist = Math.Acos(Math.Max(-1, Math.Min(1, Math.Sin(radLat1) * Math.Sin(radLat2) + Math.Cos(radLat1) * Math.Cos(radLat2) * Math.Cos(radTheta))));
             dist = (dist * 180.0) / Math.PI;
             dist = dist * 60.0 * 1.1515;
             dist *= 1.609344; //Kilometer

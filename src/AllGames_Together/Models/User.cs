@@ -368,34 +368,7 @@ namespace AllGames_Together.Models
                     // The custom converter is used for both reading and writing, so the stored
                     // format matches what the server payload uses.
                     _connectedPlayers = String.IsNullOrEmpty(json) ? new ObservableCollection<Player>() : JsonConvert.DeserializeObject<ObservableCollection<Player>>(json, new PlayersJsonConverter());
-                    foreach (var player in _connectedPlayers)
-                    {
-                        // Any property change of a connected player re-saves the whole list.
-                        player.PropertyChanged += (sender, args) =>
-                        {
-                            AppSettings.AddOrUpdateValue(nameof(ConnectedPlayers), JsonConvert.SerializeObject(_connectedPlayers, new PlayersJsonConverter()));
-                            OnPropertyChanged(nameof(ConnectedPlayers));
-                        };
-                    }
-
-                    _connectedPlayers.CollectionChanged += (sender, args) =>
-                    {
-                        // Players added later get the same save-on-change hook; removed players
-                        // keep their handlers.
-                        if (args.NewItems != null)
-                        {
-                            foreach (var player in args.NewItems)
-                            {
-                                ((Player)player).PropertyChanged += (s, a) =>
-                                {
-                                    AppSettings.AddOrUpdateValue(nameof(ConnectedPlayers), JsonConvert.SerializeObject(_connectedPlayers, new PlayersJsonConverter()));
-                                    OnPropertyChanged(nameof(ConnectedPlayers));
-                                };
-                            }
-                        }
-                        OnPropertyChanged(nameof(ConnectedPlayers));
-                        AppSettings.AddOrUpdateValue(nameof(ConnectedPlayers), JsonConvert.SerializeObject(_connectedPlayers, new PlayersJsonConverter()));
-                    };
+                    WatchConnectedPlayers();
                 }
 
                 return _connectedPlayers;
@@ -403,9 +376,44 @@ namespace AllGames_Together.Models
             set
             {
                 _connectedPlayers = value;
+                // A collection handed in is saved on its changes just like a loaded one.
+                if (_connectedPlayers != null)
+                    WatchConnectedPlayers();
                 if (AppSettings.AddOrUpdateValue(nameof(ConnectedPlayers), JsonConvert.SerializeObject(_connectedPlayers, new PlayersJsonConverter())))
                     OnPropertyChanged(nameof(ConnectedPlayers));
             }
+        }
+
+        private void WatchConnectedPlayers()
+        {
+            foreach (var player in _connectedPlayers)
+            {
+                // Any property change of a connected player re-saves the whole list.
+                player.PropertyChanged += (sender, args) =>
+                {
+                    AppSettings.AddOrUpdateValue(nameof(ConnectedPlayers), JsonConvert.SerializeObject(_connectedPlayers, new PlayersJsonConverter()));
+                    OnPropertyChanged(nameof(ConnectedPlayers));
+                };
+            }
+
+            _connectedPlayers.CollectionChanged += (sender, args) =>
+            {
+                // Players added later get the same save-on-change hook; removed players
+                // keep their handlers.
+                if (args.NewItems != null)
+                {
+                    foreach (var player in args.NewItems)
+                    {
+                        ((Player)player).PropertyChanged += (s, a) =>
+                        {
+                            AppSettings.AddOrUpdateValue(nameof(ConnectedPlayers), JsonConvert.SerializeObject(_connectedPlayers, new PlayersJsonConverter()));
+                            OnPropertyChanged(nameof(ConnectedPlayers));
+                        };
+                    }
+                }
+                OnPropertyChanged(nameof(ConnectedPlayers));
+                AppSettings.AddOrUpdateValue(nameof(ConnectedPlayers), JsonConvert.SerializeObject(_connectedPlayers, new PlayersJsonConverter()));
+            };
         }
         [JsonProperty("SubscribedGames")]
         [JsonConverter(typeof(SubscribedGamesJsonConverter))]
@@ -417,14 +425,7 @@ namespace AllGames_Together.Models
                 {
                     var json = AppSettings.GetValueOrDefault(nameof(SubscribedGames), (string)null);
                     _subscribedGames = String.IsNullOrEmpty(json) ? new ObservableCollection<SubscribedGame>() : JsonConvert.DeserializeObject<ObservableCollection<SubscribedGame>>(json, new SubscribedGamesJsonConverter());
-
-                    // Only adds and removes are persisted; edits inside a subscribed game do not
-                    // trigger a save.
-                    _subscribedGames.CollectionChanged += (sender, args) =>
-                    {
-                        OnPropertyChanged(nameof(SubscribedGames));
-                        AppSettings.AddOrUpdateValue(nameof(SubscribedGames), JsonConvert.SerializeObject(_subscribedGames, new SubscribedGamesJsonConverter()));
-                    };
+                    WatchSubscribedGames();
                 }
 
                 return _subscribedGames;
@@ -432,9 +433,22 @@ namespace AllGames_Together.Models
             set
             {
                 _subscribedGames = value;
+                if (_subscribedGames != null)
+                    WatchSubscribedGames();
                 if (AppSettings.AddOrUpdateValue(nameof(SubscribedGames), JsonConvert.SerializeObject(_subscribedGames, new SubscribedGamesJsonConverter())))
                     OnPropertyChanged(nameof(SubscribedGames));
             }
+        }
+
+        private void WatchSubscribedGames()
+        {
+            // Only adds and removes are persisted; edits inside a subscribed game do not
+            // trigger a save.
+            _subscribedGames.CollectionChanged += (sender, args) =>
+            {
+                OnPropertyChanged(nameof(SubscribedGames));
+                AppSettings.AddOrUpdateValue(nameof(SubscribedGames), JsonConvert.SerializeObject(_subscribedGames, new SubscribedGamesJsonConverter()));
+            };
         }
 
         /// <summary>
