@@ -349,8 +349,8 @@ namespace MillTogether
 
         /// <summary>
         /// All work is posted to the main thread because this can be called from other threads and
-        /// it touches bindings and the scene. The handler is removed before it is added again, so
-        /// calling this repeatedly with the same game never subscribes twice.
+        /// it touches bindings and the scene. The handler moves from the previous game to the new
+        /// one, so only the current game updates the bar.
         /// </summary>
         internal void SetNewGame(Game game)
         {
@@ -358,8 +358,8 @@ namespace MillTogether
             {
                 if (CurrentGame != game)
                 {
-                    CurrentGame = game;
                     CurrentGame.PropertyChanged -= CurrentGameOnPropertyChanged;
+                    CurrentGame = game;
                     CurrentGame.PropertyChanged += CurrentGameOnPropertyChanged;
                     Xamarin.Forms.DependencyService.Get<ISetStatusBarColor>().SetColor(CurrentGame.StatusBarColor);
                 }
@@ -537,16 +537,16 @@ namespace MillTogether
         }
 
         /// <summary>
-        /// Removes the last two turns and then creates a fresh one. Both removals assume the list
-        /// holds at least two turns. The guard checks only that some turn is finished, not how many
-        /// turns remain.
+        /// Removes the last two turns and then creates a fresh one. A list that holds only its one
+        /// finished turn loses just that turn.
         /// </summary>
         protected void UndoFullTurn()
         {
             if (IsUndoFullVisible)
             {
                 CurrentGame.Turns.RemoveAt(CurrentGame.Turns.Count - 1);
-                CurrentGame.Turns.RemoveAt(CurrentGame.Turns.Count - 1);
+                if (CurrentGame.Turns.Count > 0)
+                    CurrentGame.Turns.RemoveAt(CurrentGame.Turns.Count - 1);
                 CurrentGame.PrepareNewTurn();
                 RefreshGame(CurrentGame, true);
             }
@@ -669,8 +669,9 @@ namespace MillTogether
         }
 
         /// <summary>
-        /// Confirm and redo use the scene without a null check, so they rely on the buttons staying
-        /// hidden until the scene exists.
+        /// Confirm uses the scene without a null check, so it relies on its button staying hidden
+        /// until the scene exists. The redo button shows from the game alone, so redo waits for
+        /// the scene.
         /// </summary>
         protected async void Confirm()
         {
@@ -679,7 +680,8 @@ namespace MillTogether
 
         protected async void RedoTurn()
         {
-            await Scene.Redo();
+            if (Scene != null)
+                await Scene.Redo();
         }
 
         /// <summary>
@@ -705,13 +707,15 @@ namespace MillTogether
 
         /// <summary>
         /// The redraw is posted to the main thread and its completion is not awaited, so callers
-        /// continue before the scene has refreshed.
+        /// continue before the scene has refreshed. Before the view has created the scene there is
+        /// nothing to redraw: the scene draws the current game when it is created.
         /// </summary>
         protected async void RefreshGame(Game game, bool animate)
         {
             Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
-                await Scene.Refresh((CocosGame) game, animate);
+                if (Scene != null)
+                    await Scene.Refresh((CocosGame) game, animate);
             });
         }
     }
