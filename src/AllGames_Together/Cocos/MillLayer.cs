@@ -19,7 +19,7 @@ namespace AllGames_Together.Cocos
         /// the second. Only 24 of the 42 cells hold a spot, and the others stay null. This is why
         /// every loop skips nulls.
         /// </summary>
-        private readonly MillSpot[,] _millSpots = new MillSpot[6, 7];
+        private readonly MillSpot[,] _millSpots = new MillSpot[Columns, Rows];
         private const int Rows = 7;
         private const int Columns = 6;
 
@@ -183,37 +183,35 @@ namespace AllGames_Together.Cocos
                 counter++;
                 if (turn.HasValidData)
                 {
-                    var setManStatus = _millSpots[turn.SetMan[0], turn.SetMan[1]];
+                    var setManSpot = _millSpots[turn.SetMan[0], turn.SetMan[1]];
                     // Each player's most recent piece is drawn highlighted.
                     if (counter == Game.Turns.Count || counter == Game.Turns.Count - 1) //last 2 turns
                     {
-                        setManStatus.Status = turn.IsUser ? MillSpotStatus.ActivatedPlayer1 : MillSpotStatus.ActivatedPlayer2;
+                        setManSpot.Status = turn.IsUser ? MillSpotStatus.ActivatedPlayer1 : MillSpotStatus.ActivatedPlayer2;
                     }
                     else
                     {
-                        setManStatus.Status = turn.IsUser ? MillSpotStatus.Player1 : MillSpotStatus.Player2;
+                        setManSpot.Status = turn.IsUser ? MillSpotStatus.Player1 : MillSpotStatus.Player2;
                     }
 
                     // The origin of a move is cleared after the destination is set.
                     if (turn.MovedMan != null)
                     {
-                        var moveManStatus = _millSpots[turn.MovedMan[0], turn.MovedMan[1]];
-                        moveManStatus.Status = MillSpotStatus.None;
+                        _millSpots[turn.MovedMan[0], turn.MovedMan[1]].Status = MillSpotStatus.None;
                     }
 
                     if (turn.RemovedMan != null)
                     {
-                        var removedManStatus = _millSpots[turn.RemovedMan[0], turn.RemovedMan[1]];
-                        removedManStatus.Status = MillSpotStatus.None;
+                        _millSpots[turn.RemovedMan[0], turn.RemovedMan[1]].Status = MillSpotStatus.None;
                     }
                 }
             }
 
-            for (int row = 0; row < Columns; row++)
+            for (int column = 0; column < Columns; column++)
             {
-                for (int collumn = 0; collumn < Rows; collumn++)
+                for (int row = 0; row < Rows; row++)
                 {
-                    var millSpot = _millSpots[row, collumn];
+                    var millSpot = _millSpots[column, row];
                     if (millSpot != null)
                     {
                         millSpot.RefreshSprite(this, SpriteSheet);
@@ -245,11 +243,11 @@ namespace AllGames_Together.Cocos
         private void ShowMoveableMillSpots()
         {
             //delete old
-            for (int row = 0; row < Columns; row++)
+            for (int column = 0; column < Columns; column++)
             {
-                for (int collumn = 0; collumn < Rows; collumn++)
+                for (int row = 0; row < Rows; row++)
                 {
-                    var millSpot = _millSpots[row, collumn];
+                    var millSpot = _millSpots[column, row];
                     if (millSpot != null && millSpot.Status == MillSpotStatus.Moveable)
                     {
                         millSpot.Status = MillSpotStatus.None;
@@ -268,11 +266,11 @@ namespace AllGames_Together.Cocos
                     // Placing and flying may use any empty spot.
                     case OneMillTurn.Put:
                     case OneMillTurn.Fly:
-                        for (int row = 0; row < Columns; row++)
+                        for (int column = 0; column < Columns; column++)
                         {
-                            for (int collumn = 0; collumn < Rows; collumn++)
+                            for (int row = 0; row < Rows; row++)
                             {
-                                var millSpot = _millSpots[row, collumn];
+                                var millSpot = _millSpots[column, row];
                                 if (millSpot != null && millSpot.Status == MillSpotStatus.None)
                                 {
                                     millSpot.Status = MillSpotStatus.Moveable;
@@ -286,41 +284,41 @@ namespace AllGames_Together.Cocos
                     case OneMillTurn.Move:
                         var selectedSpot = _millSpots[SelectedSpot[0], SelectedSpot[1]];
 
-                        MillSpot spot2;
+                        MillSpot neighbourSpot;
                         if (selectedSpot.LeftPosition != null)
                         {
-                            spot2 = _millSpots[selectedSpot.LeftPosition[0], selectedSpot.LeftPosition[1]];
-                            if (spot2.Status == MillSpotStatus.None)
+                            neighbourSpot = _millSpots[selectedSpot.LeftPosition[0], selectedSpot.LeftPosition[1]];
+                            if (neighbourSpot.Status == MillSpotStatus.None)
                             {
-                                spot2.Status = MillSpotStatus.Moveable;
-                                spot2.RefreshSprite(this, SpriteSheet);
+                                neighbourSpot.Status = MillSpotStatus.Moveable;
+                                neighbourSpot.RefreshSprite(this, SpriteSheet);
                             }
                         }
                         if (selectedSpot.RightPosition != null)
                         {
-                            spot2 = _millSpots[selectedSpot.RightPosition[0], selectedSpot.RightPosition[1]];
-                            if (spot2.Status == MillSpotStatus.None)
+                            neighbourSpot = _millSpots[selectedSpot.RightPosition[0], selectedSpot.RightPosition[1]];
+                            if (neighbourSpot.Status == MillSpotStatus.None)
                             {
-                                spot2.Status = MillSpotStatus.Moveable;
-                                spot2.RefreshSprite(this, SpriteSheet);
+                                neighbourSpot.Status = MillSpotStatus.Moveable;
+                                neighbourSpot.RefreshSprite(this, SpriteSheet);
                             }
                         }
                         if (selectedSpot.TopPosition != null)
                         {
-                            spot2 = _millSpots[selectedSpot.TopPosition[0], selectedSpot.TopPosition[1]];
-                            if (spot2.Status == MillSpotStatus.None)
+                            neighbourSpot = _millSpots[selectedSpot.TopPosition[0], selectedSpot.TopPosition[1]];
+                            if (neighbourSpot.Status == MillSpotStatus.None)
                             {
-                                spot2.Status = MillSpotStatus.Moveable;
-                                spot2.RefreshSprite(this, SpriteSheet);
+                                neighbourSpot.Status = MillSpotStatus.Moveable;
+                                neighbourSpot.RefreshSprite(this, SpriteSheet);
                             }
                         }
                         if (selectedSpot.BottomPosition != null)
                         {
-                            spot2 = _millSpots[selectedSpot.BottomPosition[0], selectedSpot.BottomPosition[1]];
-                            if (spot2.Status == MillSpotStatus.None)
+                            neighbourSpot = _millSpots[selectedSpot.BottomPosition[0], selectedSpot.BottomPosition[1]];
+                            if (neighbourSpot.Status == MillSpotStatus.None)
                             {
-                                spot2.Status = MillSpotStatus.Moveable;
-                                spot2.RefreshSprite(this, SpriteSheet);
+                                neighbourSpot.Status = MillSpotStatus.Moveable;
+                                neighbourSpot.RefreshSprite(this, SpriteSheet);
                             }
                         }
                         break;
@@ -383,11 +381,11 @@ namespace AllGames_Together.Cocos
 
                     // Every handled touch returns at once, so at most one spot reacts to each
                     // touch.
-                    for (int row = 0; row < Columns; row++)
+                    for (int column = 0; column < Columns; column++)
                     {
-                        for (int collumn = 0; collumn < Rows; collumn++)
+                        for (int row = 0; row < Rows; row++)
                         {
-                            var millSpot = _millSpots[row, collumn];
+                            var millSpot = _millSpots[column, row];
                             if (millSpot != null)
                             {
                                 switch (turn)
@@ -670,11 +668,11 @@ namespace AllGames_Together.Cocos
                     return true;
                 }
 
-                for (int row = 0; row < Columns; row++)
+                for (int column = 0; column < Columns; column++)
                 {
-                    for (int collumn = 0; collumn < Rows; collumn++)
+                    for (int row = 0; row < Rows; row++)
                     {
-                        var millSpot = _millSpots[row, collumn];
+                        var millSpot = _millSpots[column, row];
                         if (millSpot != null)
                         {
                             // These are the opponent's men. Player 1 men count as the opponent
@@ -744,11 +742,11 @@ namespace AllGames_Together.Cocos
 
         private async Task SetMustTake()
         {
-            for (int row = 0; row < Columns; row++)
+            for (int column = 0; column < Columns; column++)
             {
-                for (int collumn = 0; collumn < Rows; collumn++)
+                for (int row = 0; row < Rows; row++)
                 {
-                    var millSpot = _millSpots[row, collumn];
+                    var millSpot = _millSpots[column, row];
                     if (millSpot != null)
                     {
                         if (Game.LastTurn.IsUser)
@@ -817,11 +815,11 @@ namespace AllGames_Together.Cocos
                 {
                     if (xDifference > SwipeThreshold || yDifference > SwipeThreshold)
                     {
-                        for (int row = 0; row < Columns; row++)
+                        for (int column = 0; column < Columns; column++)
                         {
-                            for (int collumn = 0; collumn < Rows; collumn++)
+                            for (int row = 0; row < Rows; row++)
                             {
-                                var millSpot = _millSpots[row, collumn];
+                                var millSpot = _millSpots[column, row];
                                 if (millSpot != null)
                                 {
                                     if (((millSpot.Status == MillSpotStatus.Player1 || millSpot.Status == MillSpotStatus.ActivatedPlayer1) && Game.LastTurn.IsUser) ||
