@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using AllGames_Together.Cocos;
+using AllGames_Together.Constants;
 using AllGames_Together.Helpers;
 using AllGames_Together.Interfaces;
 using AllGames_Together.Models;
@@ -622,7 +623,7 @@ namespace MillTogether
 
         protected void ScrollToConfirm()
         {
-            Xamarin.Forms.MessagingCenter.Send(this, "Scroll");
+            Xamarin.Forms.MessagingCenter.Send(this, GlobalMessaging.Scroll);
         }
 
         public void InitCocos(object initData)

@@ -2,6 +2,7 @@ using System;
 using MillTogether;
 
 using Xamarin.Forms;
+using AllGames_Together.Constants;
 using AllGames_Together.Helpers;
 
 using AllGames_Together.ViewModels;
@@ -15,8 +16,8 @@ namespace AllGames_Together.Pages
             InitializeComponent();
 
 
-            // Any CocosPageModel sending "Scroll" triggers this.
-            MessagingCenter.Subscribe<CocosPageModel>(this, "Scroll", model =>
+            // Any CocosPageModel sending GlobalMessaging.Scroll triggers this.
+            MessagingCenter.Subscribe<CocosPageModel>(this, GlobalMessaging.Scroll, model =>
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
