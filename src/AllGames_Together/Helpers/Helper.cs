@@ -43,7 +43,7 @@ namespace AllGames_Together.Helpers
             if (diffTime.TotalDays < 364.5)
             {
                 var textMonths = (int)Math.Round(diffTime.TotalDays / 30, 0);
-                return textMonths == 1 ? AllGamesLib.AppResources.A_month_ago : string.Format(AllGamesLib.AppResources._0__months_ago, (int)Math.Round(diffTime.TotalDays / 30, 0));
+                return textMonths == 1 ? AllGamesLib.AppResources.A_month_ago : string.Format(AllGamesLib.AppResources._0__months_ago, textMonths);
             }
             if (diffTime.TotalDays > 364.4)
             {
