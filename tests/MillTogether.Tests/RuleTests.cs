@@ -15,15 +15,15 @@ using Xunit;
 namespace MillTogether.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on; the turn phases, mills and moveable spots are read off the
-    /// board in JobTests.
+    /// The rules that playing rests on; the turn phases, mills and moveable spots are read off the
+    /// board in AppTests.
     /// </summary>
     public class RuleTests
     {
         [Fact]
         public void APlayerLeftWithNoMoveLoses()
         {
-            using var phone = JobTests.NewGame(autoConfirm: true);
+            using var phone = AppTests.NewGame(autoConfirm: true);
             // Player 1's men end up walled in by player 2's, with no mill on either side.
             phone.Play("a1 b4 d1 f4 g4 d3 d7 d5 g7 g1 b2 a4 f2 a7 b6 d2 f6");
             Assert.Contains("Put your last man, Player 2.", phone.Screen);
