@@ -66,7 +66,7 @@ namespace MillTogether
                     User.Current.AllGames.AddSorted(localGame, false);
             }
 
-            User.Current.AppVersion = 1;
+            User.Current.AppVersion = User.CurrentAppVersion;
         }
 
 		protected override void OnSleep()

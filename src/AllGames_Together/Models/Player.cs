@@ -117,7 +117,7 @@ namespace AllGames_Together.Models
         /// </summary>
         public static Player FromUser()
         {
-            return new Player(User.Current.Username, User.Current.Id, 1);
+            return new Player(User.Current.Username, User.Current.Id, User.CurrentAppVersion);
         }
 
         public static Player GetPlayer2()
